@@ -121,6 +121,14 @@ namespace UnityEngine
             return component != null;
         }
 
+        public T[] GetComponents<T>()
+        {
+            var found = new List<T>();
+            foreach (Component component in Components)
+                if (component is T typed) found.Add(typed);
+            return found.ToArray();
+        }
+
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var found = new List<T>();
