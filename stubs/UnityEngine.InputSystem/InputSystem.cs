@@ -50,7 +50,11 @@ namespace UnityEngine.InputSystem
 
         internal void ApplyInput()
         {
-            while (_text.Count > 0) onTextInput?.Invoke(_text.Dequeue());
+            while (_text.Count > 0)
+            {
+                char character = _text.Dequeue();
+                onTextInput?.Invoke(character);
+            }
             foreach (KeyControl key in _keys) key.Apply();
         }
 
