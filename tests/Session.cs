@@ -1,7 +1,12 @@
 using System;
 using System.IO;
+using System.Linq;
+using Code.Audio;
+using Code.TypingLogic;
 using Player;
+using TMPro;
 using UnityEngine;
+using Zenject;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -46,6 +51,35 @@ namespace Tests
                 foreach (T component in root.GetComponentsInChildren<T>(true))
                     if (component.name == name) return component;
             throw new InvalidOperationException("No " + typeof(T).Name + " named " + name);
+        }
+
+        public static string Text(string name) => GamePlayer.Shown(Get<TMP_Text>(name));
+
+        public static T Resolve<T>() => Get<SceneContext>("Main").Container.Resolve<T>();
+
+        /// <summary>
+        /// The voices of AudioService now playing that clip.
+        /// </summary>
+        public static AudioSource[] Playing(string clip) =>
+            Get<AudioService>("AudioService").GetComponentsInChildren<AudioSource>().Where(source => source.clip != null && source.clip.name == clip && source.isPlaying).ToArray();
+
+        /// <summary>
+        /// Types the text to its end as a player would: confirming the flow tutorial, declining a
+        /// call that opens by itself and going back to the laptop.
+        /// </summary>
+        public void TypeWholeText()
+        {
+            var reader = new Code.TypingLogic.TextReader(18);
+            string text = string.Concat(Enumerable.Range(0, reader.RowCount).Select(reader.GetRow));
+            var comparer = Resolve<TextComparer>();
+            for (int attempt = 0; attempt < 200 && comparer.TypedCharacterCount < text.Length; attempt++)
+            {
+                if (Find("FlowConfirmButton") != null) Run("click FlowConfirmButton");
+                if (Find("MotherCallPanel") != null) Run("click DeclineButton");
+                if (Find("TypingPanel") == null) Run("click LaptopButton");
+                if (Find("TypingPanel") == null) Run("wait 1");
+                else Run("type " + text.Substring(comparer.TypedCharacterCount, Math.Min(30, text.Length - comparer.TypedCharacterCount)));
+            }
         }
 
         public void AssertNoErrors()
