@@ -49,7 +49,8 @@ namespace Player
             _output.WriteLine("> " + command);
             string[] words = command.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0) return;
-            string argument = words.Length > 1 ? command.TrimStart().Substring(words[0].Length + 1) : string.Empty;
+            string rest = command.TrimStart().Substring(words[0].Length);
+            string argument = rest.Length > 0 ? rest.Substring(1) : string.Empty;
             switch (words[0])
             {
                 case "quit":

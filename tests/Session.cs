@@ -21,10 +21,10 @@ namespace Tests
         private readonly StringWriter _output = new StringWriter();
         private readonly TextWriter _console = Console.Out;
 
-        public Session(bool inMain = false)
+        public Session(bool inMain = false, int seed = 7)
         {
             Console.SetOut(_output);
-            UnityEngine.Random.InitState(7);
+            UnityEngine.Random.InitState(seed);
             Player = new GamePlayer(_output);
             Player.Start();
             if (inMain) Run("click StartButton");
@@ -43,10 +43,12 @@ namespace Tests
         public static GameObject Find(string name) => GamePlayer.Find(name);
 
         /// <summary>
-        /// The named object's component, inactive objects included.
+        /// The named object's component: an active one first, else an inactive one.
         /// </summary>
         public static T Get<T>(string name) where T : Component
         {
+            GameObject active = Find(name);
+            if (active != null && active.TryGetComponent(out T found)) return found;
             foreach (GameObject root in Engine.RootObjects)
                 foreach (T component in root.GetComponentsInChildren<T>(true))
                     if (component.name == name) return component;
