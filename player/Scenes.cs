@@ -241,7 +241,7 @@ namespace Player
         private static WalkingMiniGameWindow Walking(GameObject root, MiniGameCoordinator coordinator, Button open)
         {
             WalkingMiniGameWindow window = Window<WalkingMiniGameWindow, WalkingMiniGameInput>(root, "Walking", coordinator, open, out GameObject panel, out WalkingMiniGameInput input);
-            GameObject street = Node("Street", panel);
+            GameObject street = Node("WalkingGame", panel);
             Animator background = Image(street, "Background").gameObject.AddComponent<Animator>();
             background.runtimeAnimatorController = Controller("StreetScroll");
             GameObject actors = Node("Actors", street);
