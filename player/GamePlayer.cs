@@ -51,11 +51,32 @@ namespace Player
             if (words.Length == 0) return;
             string rest = command.TrimStart().Substring(words[0].Length);
             string argument = rest.Length > 0 ? rest.Substring(1) : string.Empty;
+            try
+            {
+                if (!Run(command, words, argument)) return;
+            }
+            catch (FormatException)
+            {
+                _output.WriteLine("not a number: " + argument);
+            }
+            catch (Exception exception)
+            {
+                // As in Unity, an exception in the game's handlers is logged and play goes on.
+                Debug.LogException(exception);
+            }
+            if (!HasQuit) Engine.Frame();
+        }
+
+        /// <summary>
+        /// Returns false for a command after which no frame runs.
+        /// </summary>
+        private bool Run(string command, string[] words, string argument)
+        {
             switch (words[0])
             {
                 case "quit":
                     _quit = true;
-                    return;
+                    return false;
                 case "wait":
                     for (int frame = Mathf.RoundToInt(Number(argument) * 60f); frame > 0 && !HasQuit; frame--) Engine.Frame();
                     break;
@@ -104,9 +125,9 @@ namespace Player
                     break;
                 default:
                     _output.WriteLine("unknown command: " + command);
-                    return;
+                    return false;
             }
-            if (!HasQuit) Engine.Frame();
+            return true;
         }
 
         private static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);

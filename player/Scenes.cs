@@ -38,7 +38,6 @@ namespace Player
             GameObject root = Node("StartMenu", null, active: false);
             root.AddComponent<SceneContext>();
             root.AddComponent<EventSystem>();
-            Text(root, "Title", "Мотивация", 0f, 200f);
             GameObject window = Node("StartMenuWindow", root);
             window.AddComponent<StartMenuWindow>()
                 .Set("_startButton", Button(window, "StartButton", 0f, 0f, "Начать"))
