@@ -9,7 +9,7 @@ namespace Tests
 {
     public class MiniGameTests
     {
-        private static ViralPicture[] Pictures => Session.Get<RectTransform>("Feed").GetComponentsInChildren<ViralPicture>();
+        private static ViralPicture[] Pictures => Session.Get<RectTransform>("Feed").gameObject.GetComponentsInChildren<ViralPicture>();
 
         [Fact]
         public void TheFeedScrollsWithinItsEndsAndCompletesOnTheThirdLikedTarget()

@@ -63,7 +63,7 @@ namespace Tests
         /// The voices of AudioService now playing that clip.
         /// </summary>
         public static AudioSource[] Playing(string clip) =>
-            Get<AudioService>("AudioService").GetComponentsInChildren<AudioSource>().Where(source => source.clip != null && source.clip.name == clip && source.isPlaying).ToArray();
+            Get<AudioService>("AudioService").gameObject.GetComponentsInChildren<AudioSource>().Where(source => source.clip != null && source.clip.name == clip && source.isPlaying).ToArray();
 
         /// <summary>
         /// Types the text to its end as a player would: confirming the flow tutorial, declining a

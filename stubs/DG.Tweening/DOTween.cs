@@ -38,12 +38,7 @@ namespace DG.Tweening
 
         internal abstract float Duration { get; }
 
-        public void Kill(bool complete = false)
-        {
-            if (Killed) return;
-            if (complete) Finish();
-            else Killed = true;
-        }
+        public void Kill() => Killed = true;
 
         internal void Advance(float deltaTime)
         {

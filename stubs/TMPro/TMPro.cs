@@ -18,21 +18,11 @@ namespace TMPro
     public enum TextOverflowModes
     {
         Overflow,
-        Ellipsis,
-        Masking,
-        Truncate,
-    }
-
-    public enum TMP_TextElementType
-    {
-        Character,
-        Sprite,
     }
 
     public struct TMP_CharacterInfo
     {
         public char character;
-        public TMP_TextElementType elementType;
         public float xAdvance;
         public float ascender;
         public float descender;
@@ -91,7 +81,6 @@ namespace TMPro
             for (int index = 0; index < _text.Length; index++)
             {
                 char character = _text[index];
-                TMP_TextElementType type = TMP_TextElementType.Character;
                 if (_richText && character == '<')
                 {
                     int end = _text.IndexOf('>', index);
@@ -109,7 +98,6 @@ namespace TMPro
                         else if (tag.StartsWith("mspace=", StringComparison.Ordinal)) monospace = ReadSize(tag.Substring(7));
                         else if (tag == "/mspace") monospace = 0f;
                         if (!tag.StartsWith("sprite", StringComparison.Ordinal)) continue;
-                        type = TMP_TextElementType.Sprite;
                         character = '#';
                     }
                 }
@@ -117,7 +105,6 @@ namespace TMPro
                 characters.Add(new TMP_CharacterInfo
                 {
                     character = character,
-                    elementType = type,
                     xAdvance = x,
                     ascender = _fontSize * 0.8f,
                     descender = -_fontSize * 0.2f,

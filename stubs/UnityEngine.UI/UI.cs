@@ -63,27 +63,23 @@ namespace UnityEngine.UI
         }
 
         private readonly SliderEvent _onValueChanged = new SliderEvent();
-        [SerializeField] private float _minValue;
-        [SerializeField] private float _maxValue = 1f;
         [SerializeField] private float _value;
 
         public SliderEvent onValueChanged => _onValueChanged;
-        public float minValue { get => _minValue; set => _minValue = value; }
-        public float maxValue { get => _maxValue; set => _maxValue = value; }
 
         public float value
         {
             get => _value;
             set
             {
-                float clamped = Mathf.Clamp(value, _minValue, _maxValue);
+                float clamped = Mathf.Clamp01(value);
                 if (clamped == _value) return;
                 _value = clamped;
                 _onValueChanged.Invoke(clamped);
             }
         }
 
-        public void SetValueWithoutNotify(float input) => _value = Mathf.Clamp(input, _minValue, _maxValue);
+        public void SetValueWithoutNotify(float input) => _value = Mathf.Clamp01(input);
     }
 
     public static class LayoutRebuilder

@@ -34,8 +34,6 @@ namespace UnityEngine
 
         public override int GetHashCode() => RuntimeHelpers.GetHashCode(this);
 
-        public override string ToString() => name;
-
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null);
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent);
@@ -57,10 +55,6 @@ namespace UnityEngine
         internal readonly List<Component> Components = new List<Component>();
         internal bool KeptOnLoad;
         private bool _activeSelf = true;
-
-        public GameObject() : this("New Game Object")
-        {
-        }
 
         public GameObject(string name)
         {
@@ -162,11 +156,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
-
-        public bool TryGetComponent<T>(out T component) => _gameObject.TryGetComponent(out component);
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
-            _gameObject.GetComponentsInChildren<T>(includeInactive);
     }
 
     public class Behaviour : Component

@@ -16,7 +16,6 @@ namespace UnityEngine
         /// </summary>
         public static float deltaTime { get; private set; }
         public static float unscaledTime => FrameCount * Engine.FrameLength;
-        public static float time => (float)_scaledTime;
         internal static int FrameCount { get; private set; }
         internal static double ScaledTime => _scaledTime;
 
@@ -68,14 +67,9 @@ namespace UnityEngine
 
     public class AsyncOperation
     {
-        public bool isDone { get; private set; }
         public event Action<AsyncOperation> completed;
 
-        internal void Complete()
-        {
-            isDone = true;
-            completed?.Invoke(this);
-        }
+        internal void Complete() => completed?.Invoke(this);
     }
 
     public sealed class TextAsset : Object
@@ -126,7 +120,7 @@ namespace UnityEngine
         public float alpha { get => _alpha; set => _alpha = Mathf.Clamp01(value); }
     }
 
-    public sealed class Canvas : Behaviour
+    public static class Canvas
     {
         /// <summary>
         /// Nothing is laid out here, so there is nothing to update.

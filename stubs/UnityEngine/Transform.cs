@@ -12,11 +12,7 @@ namespace UnityEngine
         [SerializeField] private Vector3 _localScale = Vector3.one;
         [SerializeField] private Quaternion _localRotation = Quaternion.identity;
 
-        public Transform parent
-        {
-            get => Parent;
-            set => SetParent(value);
-        }
+        public Transform parent => Parent;
 
         public int childCount => Children.Count;
         public Vector3 localScale { get => _localScale; set => _localScale = value; }
@@ -31,8 +27,6 @@ namespace UnityEngine
         internal Vector2 AnchoredPosition { get => _anchoredPosition; set => _anchoredPosition = value; }
 
         public Transform GetChild(int index) => Children[index];
-
-        public void SetParent(Transform parent) => SetParent(parent, true);
 
         /// <summary>
         /// Local values are kept either way. Moving under an inactive parent, or out of one, runs
