@@ -171,7 +171,12 @@ namespace Tests
             Assert.NotEmpty(Session.Playing("OverdueReminder"));
             session.Run("click PauseButton");
             Assert.True(Session.Get<AudioSource>("OverdueReminder").isPaused);
-            session.Run("click PauseButton", "wait 40");
+            session.Run("click PauseButton", "click LaptopButton", "wait 1.5");
+            Assert.Empty(Session.Playing("OverdueReminder"));
+            for (int second = 0; second < 20 && Session.Playing("OverdueReminder").Length == 0; second++) session.Run("wait 1");
+            Assert.NotEmpty(Session.Playing("OverdueReminder"));
+
+            session.Run("click TypingCloseButton", "wait 40");
             Assert.NotNull(Session.Find("DefeatPanel"));
             Assert.Null(Session.Find("OverdueReminder"));
             Assert.Null(Session.Find("TaskNotification"));
