@@ -48,7 +48,8 @@ namespace UnityEngine
             foreach (MonoBehaviour behaviour in behaviours)
                 if (behaviour.IsLive && behaviour.Started) Send(behaviour, "Update");
             RunCoroutines();
-            foreach (MonoBehaviour behaviour in Behaviours.ToArray())
+            // Behaviours created since the snapshot have not started, so they get no LateUpdate yet.
+            foreach (MonoBehaviour behaviour in behaviours)
                 if (behaviour.IsLive && behaviour.Started) Send(behaviour, "LateUpdate");
             Object[] destroys = PendingDestroys.ToArray();
             PendingDestroys.Clear();
