@@ -34,7 +34,8 @@ public class Draggable : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
 
     public void OnDrag(PointerEventData eventData)
     {
-        if (!isActiveAndEnabled || !IsDragging || isEmpty)
+        // Only the pointer that began the drag moves it.
+        if (!isActiveAndEnabled || !IsDragging || isEmpty || eventData != _dragEvent)
             return;
 
         _rectTransform.position = eventData.position;
@@ -43,6 +44,10 @@ public class Draggable : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
     // drag ends; a used ingredient is hidden.
     public void OnEndDrag(PointerEventData eventData)
     {
+        // A rejected drag's end, from another pointer, leaves this drag alone.
+        if (eventData != _dragEvent)
+            return;
+
         // The drop handler has already run by now, so isEmpty reflects a successful drop.
         CancelDrag();
 

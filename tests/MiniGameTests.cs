@@ -2,6 +2,7 @@ using System.Linq;
 using Code.ActivityTasks;
 using Code.WalkingMiniGame;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -109,6 +110,20 @@ namespace Tests
             session.Run("click FridgeButton");
             Assert.Equal(0, Session.Find("Plate").transform.childCount);
             Assert.All(new[] { "Bread", "Butter", "Cheese", "Ham", "Lettuce" }, name => Assert.NotNull(Session.Find(name)));
+
+            // A second finger's rejected drag on the bread neither moves nor ends the first one's.
+            var bread = Session.Get<Draggable>("Bread");
+            var first = new PointerEventData(EventSystem.current) { pointerDrag = bread.gameObject, position = new Vector2(1f, 2f) };
+            var second = new PointerEventData(EventSystem.current) { pointerDrag = bread.gameObject, position = new Vector2(9f, 9f) };
+            bread.OnBeginDrag(first);
+            bread.OnBeginDrag(second);
+            bread.OnDrag(second);
+            bread.OnEndDrag(second);
+            Assert.Equal(new Vector2(1f, 2f), (Vector2)Session.Get<RectTransform>("BreadGhost").position);
+            Session.Get<DropArea>("Plate").OnDrop(first);
+            bread.OnEndDrag(first);
+            Assert.Equal(1, Session.Find("Plate").transform.childCount);
+            Assert.Null(Session.Find("Bread"));
         }
 
         [Fact]
