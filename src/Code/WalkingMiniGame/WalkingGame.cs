@@ -89,7 +89,7 @@ namespace Code.WalkingMiniGame
         {
             // Lanes must be strictly descending in Y, with index 0 at the top. MinimumWaveDistance
             // treats 0 to 2 as the full crossing.
-            if (_laneY == null || _laneY.Length != 3 || _laneY[0] <= _laneY[1] || _laneY[1] <= _laneY[2])
+            if (_laneY == null || _laneY.Length != LaneCount || _laneY[0] <= _laneY[1] || _laneY[1] <= _laneY[2])
             {
                 throw new InvalidOperationException("Walking requires three lanes ordered from top to bottom.");
             }
