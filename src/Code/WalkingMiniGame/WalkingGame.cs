@@ -235,11 +235,11 @@ namespace Code.WalkingMiniGame
                 float verticalInset = Mathf.Min(_verticalCollisionInset, Mathf.Min(_player.Height, passer.Height) * 0.4f);
                 // These bounds span both the previous and current player Y, so a lane change that
                 // crosses a passer's row during the step still counts.
-                float previousPlayerTop = Mathf.Min(previousY, targetY) + verticalInset;
-                float currentPlayerBottom = Mathf.Max(previousY, targetY) + _player.Height - verticalInset;
+                float sweptPlayerBottom = Mathf.Min(previousY, targetY) + verticalInset;
+                float sweptPlayerTop = Mathf.Max(previousY, targetY) + _player.Height - verticalInset;
                 float passerBottom = passer.Y + verticalInset;
                 float passerTop = passer.Y + passer.Height - verticalInset;
-                bool verticalHit = previousPlayerTop <= passerTop && currentPlayerBottom >= passerBottom;
+                bool verticalHit = sweptPlayerBottom <= passerTop && sweptPlayerTop >= passerBottom;
 
                 if (horizontalHit && verticalHit)
                 {
