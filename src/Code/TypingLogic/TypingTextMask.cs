@@ -38,9 +38,9 @@ namespace Code.TypingLogic
             int errorIndex, Color errorColor)
         {
             var order = GetOrder(original, rowIndex);
-            // Characters ranked below replacedCount stay readable text. Example: 7 letters or
+            // Characters ranked below readableCount stay readable text. Example: 7 letters or
             // digits at 50% gives ceil(3.5) = 4 shown as text and 3 as sprites.
-            int replacedCount = Mathf.CeilToInt(order.CharacterCount * Mathf.Clamp01(visiblePercent / 100f));
+            int readableCount = Mathf.CeilToInt(order.CharacterCount * Mathf.Clamp01(visiblePercent / 100f));
             typedCount = Mathf.Clamp(typedCount, 0, original.Length);
             var result = new StringBuilder();
             result.Append("<mspace=");
@@ -66,7 +66,7 @@ namespace Code.TypingLogic
                 }
                 // Characters ranked -1 (anything that is not a letter or digit) are never
                 // replaced.
-                bool marked = !typed && order.Ranks[index] >= replacedCount;
+                bool marked = !typed && order.Ranks[index] >= readableCount;
                 // Only letters are coloured here. Other characters rely on DisplayText's highlight
                 // box.
                 bool highlightedError = !typed && index == errorIndex && char.IsLetter(original, index);
